@@ -28,6 +28,7 @@ namespace UPSServerStub
         private readonly Dictionary<string, Func<JObject, Account, object>> _handlers;
         private readonly Dictionary<string, Account> _accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
         private int _lastOrganizationId;
+        private volatile bool _stopped;
 
         /// <summary>
         /// No receipt can be checked here, so the store calls answer false unless a test sets this.
@@ -71,6 +72,7 @@ namespace UPSServerStub
         /// </summary>
         public void Stop()
         {
+            this._stopped = true;
             this._listener.Close();
         }
 
@@ -83,7 +85,7 @@ namespace UPSServerStub
                 {
                     context = this._listener.GetContext();
                 }
-                catch (Exception) when (!this._listener.IsListening)
+                catch (Exception) when (this._stopped)
                 {
                     return;
                 }
