@@ -21,7 +21,7 @@ namespace UPSClientExample
             var subscriptions = new SubscriptionClient(apiUrl);
             var members = new MembersClient(apiUrl);
 
-            var signUp = account.SignUp(new SignUpRequest { Email = email, Password = password, ApplicationReferral = "UPSClientExample" });
+            var signUp = account.SignUp(new SignUpRequest { Email = email, Password = password });
             if (signUp == null)
                 Console.WriteLine("SignUp: null");
             else if (signUp.Errors.Count == 0)
