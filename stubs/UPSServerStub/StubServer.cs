@@ -168,7 +168,6 @@ namespace UPSServerStub
 
             account.TrialProduct = request.Product;
             account.TrialStart = DateTime.UtcNow;
-            account.TrialFinish = account.TrialStart.AddDays(30);
             return new StartTrialResponse { Status = StartTrialStatus.TrialStarted, Message = "A 30-day trial of " + request.Product + " has started." };
         }
 
@@ -186,7 +185,7 @@ namespace UPSServerStub
                 response.SubscriptionStatus = "Trial";
                 response.IsTrial = true;
                 response.StartDate = account.TrialStart;
-                response.FinishDate = account.TrialFinish;
+                response.FinishDate = account.TrialStart.AddDays(30);
             }
             else
                 response.SubscriptionStatus = "None";
@@ -275,7 +274,6 @@ namespace UPSServerStub
             public string Token;
             public string TrialProduct;
             public DateTime TrialStart;
-            public DateTime TrialFinish;
             public AddStoreSubscriptionRequest Store;
             public Organization Organization;
         }
