@@ -13,10 +13,7 @@ namespace UPSClient_PCL
     /// </summary>
     public class AccountClient
     {
-        /// <summary>
-        /// Despite its name, this constant points to the StartTrial endpoint.
-        /// </summary>
-        private const string GetSubscriptionDetailsPath = "Account/StartTrial";
+        private const string StartTrialPath = "Account/StartTrial";
         private const string SignUpPath = "Account/SignUp";
         private const string CreateAndAssignDrive365OrganizationFolderPath = "Account/CreateAndAssignDrive365OrganizationFolder";
 
@@ -74,7 +71,7 @@ namespace UPSClient_PCL
                 if (this._timeOutInSeconds > 0)
                     wb.Timeout = new TimeSpan(0, 0, this._timeOutInSeconds);
 
-                var responseContent = wb.PostAsync(this._apiUrl + GetSubscriptionDetailsPath, content).Result;
+                var responseContent = wb.PostAsync(this._apiUrl + StartTrialPath, content).Result;
 
                 if (responseContent != null)
                 {
